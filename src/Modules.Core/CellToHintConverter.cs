@@ -1,0 +1,22 @@
+using System.Collections.Generic;
+
+using System.Windows.Controls;
+
+
+namespace Modules.Core
+{
+    /// <summary>
+    /// Used as class for binding dependency property InfoCellId in modules
+    /// </summary>
+    public class CellToHintConverter : CellToResultConverter
+    {
+        public CellToHintConverter(ValidationRule rule) : base(rule) { }
+
+        public CellToHintConverter(List<ValidationRule> rules) : base(rules) { }
+
+        protected override CellWarningResult.CellWarningLevel WarningLevel
+        {
+            get { return CellWarningResult.CellWarningLevel.Hint; }
+        }
+    }
+}
