@@ -36,6 +36,7 @@ namespace Modules.Core
                 {
                     BitmapImage img = new BitmapImage();
                     img.BeginInit();
+                    img.CacheOption = BitmapCacheOption.OnLoad;
                     img.StreamSource = imageStreamSource;
                     img.EndInit();
                     return img;

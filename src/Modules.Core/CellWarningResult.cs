@@ -46,7 +46,7 @@ namespace Modules.Core
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return WarningLevel.GetHashCode();
         }
 
         public static CellWarningResult Warning

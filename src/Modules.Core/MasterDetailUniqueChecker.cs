@@ -183,7 +183,7 @@ namespace Modules.Core
             try
             {
                 string name = this.detailColumnNames[e.Column.Table];
-                if (e.Column.ColumnName == name && !e.Row[e.Column].Equals(e.ProposedValue))
+                if (e.Column.ColumnName == name && e.Row.RowState != DataRowState.Detached && !e.Row[e.Column].Equals(e.ProposedValue))
                 {
                     this.lastDone = e.Row;
                     if (!(e.Row[e.Column] is DBNull))
@@ -414,7 +414,7 @@ namespace Modules.Core
             this.repeated.Clear();
             foreach (DataRow row in this.masterTable.Rows)
             {
-                if (!(row[this.masterColumnName] is DBNull))
+                if (row.RowState != DataRowState.Deleted && !(row[this.masterColumnName] is DBNull))
                 {
                     this.AddValue((K)row[this.masterColumnName], row);
                 }
@@ -425,7 +425,7 @@ namespace Modules.Core
                 string name = this.detailColumnNames[table];
                 foreach (DataRow row in table.Rows)
                 {
-                    if (!(row[name] is DBNull))
+                    if (row.RowState != DataRowState.Deleted && !(row[name] is DBNull))
                     {
                         AddDetailValue((K)row[name], row);
                     }

@@ -47,6 +47,10 @@ namespace Modules.Core.Tests
             second.Delete();
 
             Assert.Equal(new[] { first, third }, checker.Repeated);
+
+            checker.IsEnabled = false;
+            checker.IsEnabled = true;
+            Assert.Equal(new[] { first, third }, checker.Repeated);
         }
 
         [Fact]
@@ -92,6 +96,18 @@ namespace Modules.Core.Tests
             Assert.Equal(2, checker.Repeated.Count);
 
             checker.IsEnabled = true;
+            Assert.Empty(checker.Repeated);
+
+            DataRow newCurve = curves.NewRow();
+            newCurve["Curve_value"] = 30;
+            newCurve["Curve_cycle"] = 2;
+            curves.Rows.Add(newCurve);
+            Assert.Equal(new[] { first, second }, checker.Repeated.OrderBy(row => row["Cycle_id"]));
+
+            dataSet.AcceptChanges();
+            newCurve.Delete();
+            first.Delete();
+            checker.Invalidate();
             Assert.Empty(checker.Repeated);
         }
     }

@@ -13,7 +13,7 @@ namespace Modules.Core
         public virtual object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             double result;
-            double.TryParse(value.ToString().Replace(".", ","), out result);
+            double.TryParse(value.ToString().Replace(",", "."), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out result);
             return result;
         }
     }

@@ -56,7 +56,7 @@ namespace Modules.Core
             }
 
             double result;
-            double.TryParse(value.ToString().Replace(".", ",").Replace("%","").Trim(), out result);
+            double.TryParse(value.ToString().Replace(",", ".").Replace("%","").Trim(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out result);
             return result;
         }
     }

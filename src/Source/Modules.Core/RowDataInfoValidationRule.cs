@@ -71,8 +71,10 @@ namespace Modules.Core
 			{
 				if (value is string)
 					value = string.Format("'{0}'", value.ToString().Replace("'", "''"));
+				else if (value is DateTime)
+					value = string.Format(CultureInfo.InvariantCulture, "#{0}#", value);
 
-				DataRow[] rows = row.Table.Select(columnName + " = " + value.ToString());
+				DataRow[] rows = row.Table.Select("[" + columnName + "] = " + Convert.ToString(value, CultureInfo.InvariantCulture));
 				if(rows.Length > 1 || (rows.Length == 1 && rows[0] != row))
 					return new ValidationResult(false, "Kolumna '" + displayName + "' musi być unikalna.");
 			}

@@ -91,7 +91,7 @@ namespace Modules.Core
 			{
 				string assemblyName = Path.GetFileNameWithoutExtension(uiDll);
 
-				var foundAssembly = uiAssemblies.Any(assembly => assembly.FullName.StartsWith(assemblyName, StringComparison.OrdinalIgnoreCase));
+				var foundAssembly = uiAssemblies.Any(assembly => assembly.GetName().Name.Equals(assemblyName, StringComparison.OrdinalIgnoreCase));
 				if (!foundAssembly)
 				{
 					Assembly assembly = AppDomain.CurrentDomain.Load(assemblyName);

@@ -174,7 +174,7 @@ namespace Modules.Core
 			distinctValues.Clear();
 			repeated.Clear();
 			foreach (DataRow row in table.Rows)
-				if (!(row[columnName] is DBNull))
+				if (row.RowState != DataRowState.Deleted && !(row[columnName] is DBNull))
 					AddValue((K)row[columnName], row);
 		}
 

@@ -153,6 +153,7 @@
         foreach (DataRow row in tab.Rows)
         {
           DataRow newRow = destinationTable.NewRow();
+          bool isValideRow = true;
   
           //row and columns
           foreach (DataColumn col in destinationTable.Columns)
@@ -161,7 +162,6 @@
             {
               var value = ConvertValue(destinationTable.Columns[col.ColumnName], row[col.ColumnName]);
               
-              bool isValideRow = true;
               if (checkValid)
               {
                 //check validation of new row
@@ -185,7 +185,7 @@
           // is valid import used when all new row was pass throw validators
           try
           {
-            if (client.ImportRow(newRow, tabName))
+            if (isValideRow && client.ImportRow(newRow, tabName))
             {
               ImportRow(canAddRows, destinationTable, newRow, newRowCount);
               newRowCount++;

@@ -330,6 +330,8 @@ namespace Modules.Core
 
             foreach (DataRow row in tab.Rows)
             {
+                if (row.RowState == DataRowState.Deleted)
+                    continue;
                 vrsta = new List<object>();
                 foreach (DataColumn col in tab.Columns)
                 {
@@ -598,7 +600,7 @@ namespace Modules.Core
                 return 0;
 
             Int32 rowsWithErrors = 0;
-            foreach (DataRow row in table.Rows)
+            foreach (DataRow row in table.Select())
                 foreach (KeyValuePair<int, List<ValidationRule>> p in columnList)
                     foreach (ValidationRule rule in p.Value)
                     {
@@ -639,7 +641,7 @@ namespace Modules.Core
                 return 0;
 
             Int32 rowsWithErrors = 0;
-            foreach (DataRow row in table.Rows)
+            foreach (DataRow row in table.Select())
                 foreach (KeyValuePair<int, List<ValidationRule>> p in columnList)
                     foreach (ValidationRule rule in p.Value)
                     {

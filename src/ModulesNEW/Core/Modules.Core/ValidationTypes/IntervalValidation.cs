@@ -30,7 +30,7 @@ namespace Modules.Core
         public override ValidationResult Validate(object value, CultureInfo ultureInfo)
         {
             double i;
-            double.TryParse(value.ToString().Replace('.',',').Replace("%","").Replace(" ",""), out i);
+            double.TryParse(value.ToString().Replace(',','.').Replace("%","").Replace(" ",""), NumberStyles.Float, CultureInfo.InvariantCulture, out i);
                 
             if((i < MinValue)||(i > MaxValue))
                 return new ValidationResult(false, 
