@@ -5,16 +5,16 @@ namespace Modules.Core
 	public class BingoEANUniqueChecker : UniqueChecker<string, string>
 	{
 		public BingoEANUniqueChecker(DataTable table, string columnName)
-			: base(table, columnName, TranslateName)
+			: base(table, columnName, TranslateEAN)
 		{
 
 		}
 
-		static string TranslateName(string name)
+		static string TranslateEAN(string ean)
 		{
-			if (string.IsNullOrEmpty(name) || name == "00000000" || name == "0000000000000")
+			if (string.IsNullOrEmpty(ean) || ean == "00000000" || ean == "0000000000000")
 				return string.Empty;
-			return name;
+			return ean;
 		}
 	}
 }

@@ -33,10 +33,10 @@
           throw new ArgumentNullException("line");
         if (line.Length >= fieldLength - 1)
           return false;
-        var line_B = line.Trim();
+        var trimmedLine = line.Trim();
   
-        var margin1 = (fieldLength - line_B.Length) / 2;
-        var margin2 = line.Length - line_B.Length;
+        var margin1 = (fieldLength - trimmedLine.Length) / 2;
+        var margin2 = line.Length - trimmedLine.Length;
   
         return (Math.Abs(margin1 - margin2) <= 1 || !(Math.Abs(2 * margin1 - margin2) > 1));
       }

@@ -12,7 +12,7 @@ namespace Modules.Core
 		protected static int[] weights13 = new int[] {1,3,1,3,1,3,1,3,1,3,1,3};
 		protected static int[] weights8 = new int[] {3,1,3,1,3,1,3};
 
-		public override ValidationResult Validate(object value, CultureInfo ultureInfo)
+		public override ValidationResult Validate(object value, CultureInfo cultureInfo)
 		{
 			string barCode = (value == null) ? String.Empty : value.ToString();
 

@@ -37,17 +37,17 @@ namespace Modules.Core
             }
             DeviceVersion[] deviceVersions = client.GetSupportedDevices();
             Dictionary<DeviceVersion, string> images = client.GetDevicesImages();
-            string s = client.GetType().Assembly.GetName().Name;
+            string assemblyName = client.GetType().Assembly.GetName().Name;
             foreach (DeviceVersion version in deviceVersions)
             {
                 string imageName;
                 if (!images.TryGetValue(version, out imageName))
                 {
-                    pathsCache[version] = new ImageDescription() { AssemblyName = s, ImagePath = string.Empty };
+                    pathsCache[version] = new ImageDescription() { AssemblyName = assemblyName, ImagePath = string.Empty };
                 }
                 else
                 {
-                    pathsCache[version] = new ImageDescription() { AssemblyName = s, ImagePath = string.Format(ImagePath, s, imageName) };
+                    pathsCache[version] = new ImageDescription() { AssemblyName = assemblyName, ImagePath = string.Format(ImagePath, assemblyName, imageName) };
                 }
             }
         }

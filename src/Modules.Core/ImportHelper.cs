@@ -18,17 +18,17 @@
         if (source == null)
           throw new ArgumentNullException("source");
   
-        var surceDataSet = client.dataSet;
+        var destinationDataSet = client.dataSet;
         DataSetHelper.CopyConstraints(client.dataSet, source);
   
         foreach (string name in tablesToImport)
         {
           Log.InfoFormat("Importing table: {0}",name);
           var table = source.Tables[name];
-          if (surceDataSet.Tables[table.TableName] != null)
+          if (destinationDataSet.Tables[table.TableName] != null)
             ImportTable(client, table, table.TableName, checkValid);
   
-          foreach (var row in surceDataSet.Tables["tablesInfo"].Select("foreignTable = '" + name + "'"))
+          foreach (var row in destinationDataSet.Tables["tablesInfo"].Select("foreignTable = '" + name + "'"))
           {
             if (source.Tables[row["name"].ToString()] != null)
             {
@@ -99,13 +99,13 @@
         return exceptionCols;
       }
   
-      private static int AdjustRenumeratorValue(int p)
+      private static int AdjustRenumeratorValue(int value)
       {
         int adj = 1;
-        while (p > 0)
+        while (value > 0)
         {
           adj *= 10;
-          p = p / 10;
+          value = value / 10;
         }
         return adj;
       }
@@ -153,7 +153,7 @@
         foreach (DataRow row in tab.Rows)
         {
           DataRow newRow = destinationTable.NewRow();
-          bool isValideRow = true;
+          bool isValidRow = true;
   
           //row and columns
           foreach (DataColumn col in destinationTable.Columns)
@@ -172,12 +172,12 @@
                     if (vrule is LengthValidation && value.GetType().Equals(typeof(string)))
                       value = value.ToString().Substring(0, ((LengthValidation)vrule).Lenght);
                     else
-                      isValideRow = false;
+                      isValidRow = false;
                   }
                 }
               }
   
-              if (value.ToString() != "" & isValideRow)
+              if (value.ToString() != "" & isValidRow)
                 newRow[col.ColumnName] = value;
             }
           }
@@ -185,7 +185,7 @@
           // is valid import used when all new row was pass throw validators
           try
           {
-            if (isValideRow && client.ImportRow(newRow, tabName))
+            if (isValidRow && client.ImportRow(newRow, tabName))
             {
               ImportRow(canAddRows, destinationTable, newRow, newRowCount);
               newRowCount++;

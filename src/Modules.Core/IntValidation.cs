@@ -30,7 +30,7 @@ namespace Modules.Core
 		    set { isNullOrEmpty = value; }
 		}
 
-		public override ValidationResult Validate(object value, CultureInfo ultureInfo)
+		public override ValidationResult Validate(object value, CultureInfo cultureInfo)
 		{
             if (value == null || value is DBNull || value.ToString() == string.Empty)
                 if (isNullOrEmpty)

@@ -23,7 +23,7 @@ namespace Modules.Core
 			}
 		}
 
-		public override ValidationResult Validate(object value, CultureInfo ultureInfo)
+		public override ValidationResult Validate(object value, CultureInfo cultureInfo)
 		{
 			if (value.ToString().Length > Lenght)
 				return new ValidationResult(false, "Pole nie może być dłuzsze niż " + Lenght.ToString());

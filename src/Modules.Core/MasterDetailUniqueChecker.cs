@@ -94,8 +94,8 @@ namespace Modules.Core
                     // Clear all values on clearing the whole table.
                     masterTable.TableCleared += new DataTableClearEventHandler(table_TableCleared);
 
-                    masterTable.RowDeleting += new DataRowChangeEventHandler(table_RowChanged);
-                    masterTable.RowChanging += new DataRowChangeEventHandler(table_RowChanged);
+                    masterTable.RowDeleting += new DataRowChangeEventHandler(table_RowChanging);
+                    masterTable.RowChanging += new DataRowChangeEventHandler(table_RowChanging);
                     masterTable.ColumnChanging += new DataColumnChangeEventHandler(table_ColumnChanging);
 
                     foreach (DataTable table in this.detailTables)
@@ -109,8 +109,8 @@ namespace Modules.Core
                 else
                 {
                     masterTable.TableCleared -= new DataTableClearEventHandler(table_TableCleared);
-                    masterTable.RowDeleting -= new DataRowChangeEventHandler(table_RowChanged);
-                    masterTable.RowChanging -= new DataRowChangeEventHandler(table_RowChanged);
+                    masterTable.RowDeleting -= new DataRowChangeEventHandler(table_RowChanging);
+                    masterTable.RowChanging -= new DataRowChangeEventHandler(table_RowChanging);
                     masterTable.ColumnChanging -= new DataColumnChangeEventHandler(table_ColumnChanging);
                    
                     foreach (DataTable table in this.detailTables)
@@ -255,7 +255,7 @@ namespace Modules.Core
             this.Invalidate();
         }
 
-        private void table_RowChanged(object sender, DataRowChangeEventArgs e)
+        private void table_RowChanging(object sender, DataRowChangeEventArgs e)
         {
             switch (e.Action)
             {

@@ -325,26 +325,26 @@ namespace Modules.Core
 
         protected List<IList<object>> createPackage(DataTable tab)
         {
-            List<IList<object>> lista = new List<IList<object>>();
-            IList<object> vrsta = new List<object>();
+            List<IList<object>> package = new List<IList<object>>();
+            IList<object> values = new List<object>();
 
             foreach (DataRow row in tab.Rows)
             {
                 if (row.RowState == DataRowState.Deleted)
                     continue;
-                vrsta = new List<object>();
+                values = new List<object>();
                 foreach (DataColumn col in tab.Columns)
                 {
                     Type type = tab.Columns[col.ColumnName].DataType;
                     Object convertedValue = "";
                     if (row[col.ColumnName] != null && row[col.ColumnName].ToString() != "")
                         convertedValue = Convert.ChangeType(row[col.ColumnName], type);
-                    vrsta.Add(convertedValue);
+                    values.Add(convertedValue);
                 }
-                lista.Add(vrsta);
+                package.Add(values);
             }
 
-            return lista;
+            return package;
         }
         #endregion
 
@@ -734,20 +734,20 @@ namespace Modules.Core
             Assembly asm = type.Assembly;
 
 
-            string pn = "xmlData." + type.Name + ".xml";            
-            using (Stream s = ResourceStreamLoader.GetManifestResourceStream(asm, type, pn))
+            string resourceName = "xmlData." + type.Name + ".xml";            
+            using (Stream stream = ResourceStreamLoader.GetManifestResourceStream(asm, type, resourceName))
             {
-                if (s != null)
+                if (stream != null)
                 {
                     XmlDocument doc = new XmlDocument();
-                    doc.Load(s);
+                    doc.Load(stream);
                     ReadXml(client, doc, skipMenu, skipDataStructure, skipDefaultData, skipTables);
 
                     return;
                 }
             }
 
-            Log.ErrorFormat("Resource {0} not found in {1}", pn, type.Name);
+            Log.ErrorFormat("Resource {0} not found in {1}", resourceName, type.Name);
         }
 
         protected void SetAttributeTable(XmlNode xmlNode, DataRow tabInfoRow, string tableName, Dictionary<string, string> orders, string attributeName, string optionalAttribute)
@@ -1021,10 +1021,10 @@ namespace Modules.Core
             object ruleObj = Activator.CreateInstance(type); //create type
 
             //create XmlNode reader for reading rule
-            XmlNodeReader xmlRuler = new XmlNodeReader(xmlNode);
-            xmlRuler.Read();
+            XmlNodeReader ruleReader = new XmlNodeReader(xmlNode);
+            ruleReader.Read();
 
-            ((IXmlSerializable)ruleObj).ReadXml(xmlRuler);
+            ((IXmlSerializable)ruleObj).ReadXml(ruleReader);
 
             return ruleObj as ValidationRule;
         }

@@ -39,15 +39,15 @@ namespace Modules.Core
 					Invalidate();
 
 					table.TableCleared += new DataTableClearEventHandler(table_TableCleared);
-					table.RowDeleting += new DataRowChangeEventHandler(table_RowChanged);
-					table.RowChanging += new DataRowChangeEventHandler(table_RowChanged);
+					table.RowDeleting += new DataRowChangeEventHandler(table_RowChanging);
+					table.RowChanging += new DataRowChangeEventHandler(table_RowChanging);
 					table.ColumnChanging += new DataColumnChangeEventHandler(table_ColumnChanging);
 				}
 				else
 				{
 					table.TableCleared -= new DataTableClearEventHandler(table_TableCleared);
-					table.RowDeleting -= new DataRowChangeEventHandler(table_RowChanged);
-					table.RowChanging -= new DataRowChangeEventHandler(table_RowChanged);
+					table.RowDeleting -= new DataRowChangeEventHandler(table_RowChanging);
+					table.RowChanging -= new DataRowChangeEventHandler(table_RowChanging);
 					table.ColumnChanging -= new DataColumnChangeEventHandler(table_ColumnChanging);
 				}
 			}
@@ -84,7 +84,7 @@ namespace Modules.Core
 			Invalidate();
 		}
 
-		void table_RowChanged(object sender, DataRowChangeEventArgs e)
+		void table_RowChanging(object sender, DataRowChangeEventArgs e)
 		{
 			switch (e.Action)
 			{

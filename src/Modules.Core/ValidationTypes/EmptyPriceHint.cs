@@ -11,7 +11,7 @@ namespace Modules.Core
     {
         public string Message { get; set; }
 
-        public override ValidationResult Validate(object value, CultureInfo ultureInfo)
+        public override ValidationResult Validate(object value, CultureInfo cultureInfo)
         {
             if (value == null || value is DBNull || value.ToString() == string.Empty)
                 return ValidationResult.ValidResult;

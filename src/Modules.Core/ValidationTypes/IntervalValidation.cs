@@ -27,7 +27,7 @@ namespace Modules.Core
         }
 
 
-        public override ValidationResult Validate(object value, CultureInfo ultureInfo)
+        public override ValidationResult Validate(object value, CultureInfo cultureInfo)
         {
             double i;
             double.TryParse(value.ToString().Replace(',','.').Replace("%","").Replace(" ",""), NumberStyles.Float, CultureInfo.InvariantCulture, out i);
