@@ -140,10 +140,9 @@
       private static void ImportTable(POSClient client,DataTable tab, string tabName,  bool checkValid, bool canAddRows)
       {
         var destinationTable = client.dataSet.Tables[tabName];
-        int numRenum;
         if (canAddRows)
         {
-          numRenum = PerformRenumeration(tab, destinationTable);
+          int numRenum = PerformRenumeration(tab, destinationTable);
           Log.DebugFormat("Renumerated {0}", numRenum);
         }
   
@@ -229,7 +228,6 @@
                 return true;
               if (s == "0")
                 return false;
-              val = Convert.ChangeType(value, type);
             }
             val = Convert.ChangeType(value, type);
           }

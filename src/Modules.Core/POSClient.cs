@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Data;
 using System.Globalization;
-using System.Globalization;
 using System.IO;
-using System.Linq;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -19,7 +17,6 @@ using System.Xml.Serialization;
 using Communication.Core;
 using Communication.GUI;
 using log4net;
-using Modules.Core;
 
 namespace Modules.Core
 {
@@ -305,7 +302,7 @@ namespace Modules.Core
 
         protected virtual CommResult SendAll(DataTable table, string where)
         {
-            return SendAll(ordersSend[where].ToString(), table);
+            return SendAll(ordersSend[where], table);
         }
 
         protected virtual CommResult SendAll(string order, DataTable tab)
@@ -326,7 +323,7 @@ namespace Modules.Core
         protected List<IList<object>> createPackage(DataTable tab)
         {
             List<IList<object>> package = new List<IList<object>>();
-            IList<object> values = new List<object>();
+            IList<object> values;
 
             foreach (DataRow row in tab.Rows)
             {
@@ -374,7 +371,7 @@ namespace Modules.Core
         {
             DataTable datatable = tab.Copy(); //cloning whole table structure
             datatable.Rows.Clear();     //deleting rows from new datatable
-            List<IList<object>> input = Get(ordersReadAll[what].ToString(), null);
+            List<IList<object>> input = Get(ordersReadAll[what], null);
             ListToDataTable(input, datatable);
 
             return datatable;
@@ -398,7 +395,7 @@ namespace Modules.Core
             DataSet newDataSet = new DataSet();
             DataTable newTable = dataSet.Tables[what].Copy(); //cloning whole table structure
             newTable.Rows.Clear();     //deleting rows from new datatable
-            List<IList<object>> input = GetRange(ordersReadRange[what].ToString(), start, end);
+            List<IList<object>> input = GetRange(ordersReadRange[what], start, end);
             ListToDataTable(input, newTable);
             newDataSet.Tables.Add(newTable);
 
@@ -465,7 +462,7 @@ namespace Modules.Core
         #region Del
         public virtual CommResult Delete(List<IList<object>> ids, string where)
         {
-            return this.Delete(ordersDel[where].ToString(), ids);
+            return this.Delete(ordersDel[where], ids);
         }
         protected CommResult Delete(string order, List<IList<object>> input)
         {            
@@ -1107,7 +1104,7 @@ namespace Modules.Core
                         LengthValidation lengthValidation = new LengthValidation();
                         XmlNodeReader reader = new XmlNodeReader(xmlNode);
                         reader.Read();
-                        ((IXmlSerializable)lengthValidation).ReadXml(reader);
+                        lengthValidation.ReadXml(reader);
                         validateList.Add(lengthValidation);
                     }
                     else
@@ -1126,7 +1123,7 @@ namespace Modules.Core
 
             object defaultValue = xmlNode.Attributes["defaultValue"].Value;
 
-            if (newColumn.DataType.Equals(typeof(DateTime)) && DEFAULTVALUE_REGEX.Match(xmlNode.Attributes["defaultValue"].Value.ToString()).Success)
+            if (newColumn.DataType.Equals(typeof(DateTime)) && DEFAULTVALUE_REGEX.Match(xmlNode.Attributes["defaultValue"].Value).Success)
             {
                 int value = 0;
                 Int32.TryParse(defaultValue.ToString(), out value);
