@@ -16,7 +16,7 @@ namespace Modules.Core
         
         public override object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            if (value is double && (double)value < 65534)
+            if (value is double && (double)value < ZwValue)
             {
                 // PTU transfers data with 2 symbols after the comma; but config parameters are double numbers with 4 symbols after the comma
                 value = (double) value / 100;
@@ -28,7 +28,7 @@ namespace Modules.Core
         {
             object ret = base.ConvertBack(value, targetType, parameter, culture);
             // PTU transfers data with 2 symbols after the comma; but config parameters are double numbers with 4 symbols after the comma
-            if (ret is double && (double)ret < 65534)
+            if (ret is double && (double)ret < ZwValue)
             {
                 ret = (double) ret * 100;
             }

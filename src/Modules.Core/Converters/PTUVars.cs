@@ -11,12 +11,12 @@ namespace Modules.Core
 
         public virtual double ZwValue
         {
-            get { return 100; }
+            get { return POSClient.PTUZWVALUE; }
         }
 
         public virtual double NAValue
         {
-            get { return 101; }
+            get { return POSClient.PTUNAVALUE; }
         }
 
         public virtual object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
