@@ -211,7 +211,7 @@
   
       public static void MergeDataSets(DataSet source, DataSet destination, bool emptyTable)
       {
-        //Coping constraints from destination
+        //Copying constraints from destination
         CopyConstraints(destination, source);
   
         //tables

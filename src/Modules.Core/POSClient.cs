@@ -921,7 +921,7 @@ namespace Modules.Core
         {
             if (e.Action == DataRowAction.Add)
             {
-                e.Row.ItemArray = e.Row.ItemArray; //да се включат autoincrementите
+                e.Row.ItemArray = e.Row.ItemArray; //so that the autoincrement values are filled in
             }
         }
 
