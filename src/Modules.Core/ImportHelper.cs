@@ -81,22 +81,22 @@
   
       private static Dictionary<string, int> GetRenumeratorValues(DataTable source, DataTable destination)
       {
-        var exceptionCols = new Dictionary<string,int>();
+        var renumberedColumns = new Dictionary<string,int>();
         foreach (DataColumn col in destination.Columns)
         {
           if (source.Columns.Contains(col.ColumnName))
           {
             if ((bool)DataSetHelper.GetColumnInfo(destination.DataSet, destination.TableName, col.ColumnName, "isUnique", false) && !col.DataType.Equals(typeof(string)))
             {
-              exceptionCols[col.ColumnName] = 0;
+              renumberedColumns[col.ColumnName] = 0;
             }
           }
         }
   
-        GetMaxValues(source, exceptionCols);
-        GetMaxValues(destination, exceptionCols);
+        GetMaxValues(source, renumberedColumns);
+        GetMaxValues(destination, renumberedColumns);
   
-        return exceptionCols;
+        return renumberedColumns;
       }
   
       private static int AdjustRenumeratorValue(int value)
@@ -112,14 +112,14 @@
   
       public static int PerformRenumeration(DataTable source, DataTable destination)
       {
-        var exceptionCols = GetRenumeratorValues(source, destination);
-        if (exceptionCols.Count == 0)
+        var renumberedColumns = GetRenumeratorValues(source, destination);
+        if (renumberedColumns.Count == 0)
           return 0;
         int num = 0;
   
         foreach (DataRow row in source.Rows)
         {
-          foreach (var col in exceptionCols)
+          foreach (var col in renumberedColumns)
           {
             var thisColumn = row[col.Key];
             if (thisColumn != null && !thisColumn.Equals(DBNull.Value))
