@@ -323,13 +323,12 @@ namespace Modules.Core
         protected List<IList<object>> createPackage(DataTable tab)
         {
             List<IList<object>> package = new List<IList<object>>();
-            IList<object> values;
 
             foreach (DataRow row in tab.Rows)
             {
                 if (row.RowState == DataRowState.Deleted)
                     continue;
-                values = new List<object>();
+                IList<object> values = new List<object>();
                 foreach (DataColumn col in tab.Columns)
                 {
                     Type type = tab.Columns[col.ColumnName].DataType;
